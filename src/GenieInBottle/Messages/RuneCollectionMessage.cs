@@ -1,0 +1,6 @@
+namespace GenieInBottle.Messages
+{
+    public class RuneCollectionMessage
+    {
+    }
+}

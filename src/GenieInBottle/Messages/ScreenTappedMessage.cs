@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace GenieInBottle.Messages
+{
+	public class ScreenTappedMessage
+	{
+
+		public ScreenTappedMessage ()
+		{
+		}
+	}
+}

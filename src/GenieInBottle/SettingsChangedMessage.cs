@@ -1,0 +1,6 @@
+namespace GenieInBottle
+{
+    public class SettingsChangedMessage
+    {
+    }
+}

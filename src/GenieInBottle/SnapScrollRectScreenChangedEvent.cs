@@ -1,0 +1,10 @@
+using UnityEngine.Events;
+using System;
+
+namespace GenieInBottle
+{
+    [Serializable]
+    public class SnapScrollRectScreenChangedEvent : UnityEvent<int>
+    {
+    }
+}
