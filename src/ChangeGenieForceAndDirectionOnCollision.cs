@@ -6,6 +6,7 @@
  */
 using UnityEngine;
 using Sirenix.OdinInspector;
+using GenieInBottle;
 
 /// <summary>
 /// Changes the Genie's bounce angle and force when the gameobject with this script attached

@@ -38,10 +38,10 @@ public class DrawColliders : MonoBehaviour
 
 			// Corners sit half the box height above and below the transform position, shifted by
 			// the collider offset. The four lines close the rectangle in order.
-			Vector3 topLeft = new Vector3 (trans.position.x - box.size.x/5 + xOffset, trans.position.y + box.size.y / 2 + yOffset, 0 + xOffset);
-			Vector3 bottomLeft = new Vector3 (trans.position.x - box.size.x/5 + xOffset, trans.position.y - box.size.y / 2 + yOffset, 0 + xOffset);
-			Vector3 bottomRight = new Vector3 (trans.position.x + box.size.x/5 + xOffset, trans.position.y - box.size.y / 2 + yOffset, 0 + xOffset);
-			Vector3 topRight = new Vector3 (trans.position.x + box.size.x/5 + xOffset, trans.position.y + box.size.y / 2 + yOffset, 0 + xOffset);
+			Vector3 topLeft = new Vector3 (trans.position.x - box.size.x/2 + xOffset, trans.position.y + box.size.y / 2 + yOffset, 0 + xOffset);
+			Vector3 bottomLeft = new Vector3 (trans.position.x - box.size.x/2 + xOffset, trans.position.y - box.size.y / 2 + yOffset, 0 + xOffset);
+			Vector3 bottomRight = new Vector3 (trans.position.x + box.size.x/2 + xOffset, trans.position.y - box.size.y / 2 + yOffset, 0 + xOffset);
+			Vector3 topRight = new Vector3 (trans.position.x + box.size.x/2 + xOffset, trans.position.y + box.size.y / 2 + yOffset, 0 + xOffset);
 
 			Gizmos.color = Color.red;
 			Gizmos.DrawLine (topLeft, bottomLeft);

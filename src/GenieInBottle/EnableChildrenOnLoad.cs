@@ -6,7 +6,8 @@ namespace GenieInBottle
     {
         private void OnEnable()
         {
-            gameObject.SetActive(true);
+            foreach (Transform child in transform)
+                child.gameObject.SetActive(true);
         }
     }
 }

@@ -66,7 +66,7 @@ namespace GenieInBottle
 		{
 			get
 			{
-				return 0.5f;
+				return fill;
 			}
 
 			private set
@@ -79,7 +79,7 @@ namespace GenieInBottle
 
 		public bool IsFull()
 		{
-			return false;
+			return Mathf.Approximately (Fill, 1);
 		}
 
 		public bool IsEmpty()

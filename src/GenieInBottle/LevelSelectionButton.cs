@@ -73,12 +73,12 @@ namespace GenieInBottle
 			isLocked = levelsInformation.worlds [0].levels [IndexInLevelsInformation].locked;
 			if (isLocked)
 			{
-				levelLockIndicator.SetActive (false);
+				levelLockIndicator.SetActive (true);
 				levelNameText.color = lockedTextColor;
 			}
 			else
 			{
-				levelLockIndicator.SetActive (true);
+				levelLockIndicator.SetActive (false);
 				levelNameText.color = unlockedTextColor;
 			}
 

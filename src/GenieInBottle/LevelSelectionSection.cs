@@ -34,9 +34,10 @@ namespace GenieInBottle
 			// updating enabled state for the buttons on the current level section if on this object screen and current sections numbers - match.
 			if (currentSectionNumber == sectionNumber)
 			{
+				LevelSectionStatusText.Instance.SectionChanged (starsNeededToUnlock);
 				for (int i = 0; i < levelSelectionButtons.Length; i++)
 				{
-					levelSelectionButtons [i].Enabled = true;
+					levelSelectionButtons [i].Enabled = Settings.TotalStars >= starsNeededToUnlock;
 				}
 			}
 		}

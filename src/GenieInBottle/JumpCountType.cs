@@ -1,0 +1,8 @@
+namespace GenieInBottle
+{
+    public enum JumpCountType
+    {
+        Limited,
+        Unlimited
+    }
+}

@@ -1,0 +1,11 @@
+namespace GenieInBottle
+{
+    public enum LevelState
+    {
+        Playing,
+        PlayingLevelWonSequence,
+        PlayingLevelLostSequence,
+        LevelWonScreen,
+        LevelLostScreen
+    }
+}

@@ -1,0 +1,9 @@
+namespace GenieInBottle
+{
+    public enum LightningBallTarget
+    {
+        None,
+        GasMonster,
+        Bottlecap
+    }
+}

@@ -1,0 +1,10 @@
+namespace GenieInBottle
+{
+    public enum PowerUpEvent
+    {
+        None,
+        EnteredPowerSurgeMode,
+        ExitedPowerSurgeMode,
+        LaunchedGhostGenie
+    }
+}

@@ -1,0 +1,9 @@
+namespace GenieInBottle
+{
+    public enum UiState
+    {
+        ShowingNothing,
+        ShowingWinScreen,
+        ShowingLostScreen
+    }
+}
