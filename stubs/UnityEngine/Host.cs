@@ -95,6 +95,12 @@ namespace UnityEngine
             loadedScenes.Remove(scene);
         }
 
+        /// <summary>The root objects of the loaded scenes in load order, then those kept by DontDestroyOnLoad.</summary>
+        public static GameObject[] RootObjects()
+        {
+            return loadedScenes.Concat(new[] { DontDestroyScene }).SelectMany(s => objects.Where(o => o.sceneData == s && o.transform.parent == null)).ToArray();
+        }
+
         internal static void MoveToScene(GameObject go, SceneData scene)
         {
             go.sceneData = scene;
