@@ -53,6 +53,7 @@ namespace UnityEngine
             bool rect = components.Any(t => typeof(RectTransform).IsAssignableFrom(t));
             var tr = rect ? new RectTransform() : new Transform();
             tr.gameObject = this;
+            tr.name = name;
             this.components.Add(tr);
             sceneData = Host.SceneForNewObjects;
             Host.Register(this);
