@@ -39,9 +39,14 @@ namespace Tests
 
         public const string Level1Button = "Canvas/ScrollView/Content/Section0/Level1";
 
-        /// <summary>From the title to the given level of section 0, standing at its starting position.</summary>
+        /// <summary>From the title (going back to it first) to the given level of section 0, the Genie at its start.</summary>
         public Session Play(string level = "Level1")
         {
+            if (Find("Canvas/StartButton") == null)
+            {
+                UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+                Do("wait 0.1");
+            }
             Do("click Canvas/StartButton", "wait 0.3", "click Canvas/ScrollView/Content/Section0/" + level, "wait 0.3");
             return this;
         }
@@ -53,11 +58,14 @@ namespace Tests
             return this;
         }
 
+        /// <summary>Ends the session; a script exception the engine logged on the way fails the test.</summary>
         public void Dispose()
         {
+            var exceptions = Host.ExceptionCount;
             Host.Reset();
             Host.Output = Console.Out;
             try { Directory.Delete(Data, true); } catch (IOException) { }
+            Assert.True(exceptions == 0, output.ToString());
         }
     }
 }
