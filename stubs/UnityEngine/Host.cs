@@ -31,6 +31,7 @@ namespace UnityEngine
         static readonly List<Contact> contacts = new List<Contact>();
         static readonly Dictionary<Tuple<Type, string>, MethodInfo> methodCache = new Dictionary<Tuple<Type, string>, MethodInfo>();
         static float fixedAccumulator;
+        static bool inFrame;
         static readonly List<Tuple<float, Action>> timers = new List<Tuple<float, Action>>();
 
         /// <summary>Runs an action once that much unscaled time has passed (the service stand-ins use it).</summary>
@@ -307,6 +308,7 @@ namespace UnityEngine
         public static void Frame(float unscaledStep)
         {
             ProcessLoads();
+            inFrame = true;
             Time.unscaledDeltaTime = unscaledStep;
             Time.deltaTime = unscaledStep * Time.timeScale;
             Time.unscaledTime += unscaledStep;
@@ -333,6 +335,7 @@ namespace UnityEngine
             Resume(true);
             Input.EndFrame();
             ProcessLoads();
+            inFrame = false;
             Time.frameCount++;
         }
 
@@ -411,7 +414,7 @@ namespace UnityEngine
                 r.wakeTime = y is WaitForSeconds w ? Time.time + w.seconds : 0;
                 r.endOfFrame = y is WaitForEndOfFrame;
                 r.waitFor = y as Coroutine;
-                r.steppedFrame = Time.frameCount;
+                r.steppedFrame = inFrame ? Time.frameCount : -1;
                 return;
             }
             End(r);
