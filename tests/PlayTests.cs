@@ -238,6 +238,8 @@ namespace Tests
                 s.Do("wait 0.6");
                 Assert.False(s.Find("Coin").activeSelf);
                 Assert.True(Spawned(s, "CoinCollectionParticleEffect"));
+                s.Do("wait 1");
+                Assert.False(Spawned(s, "CoinCollectionParticleEffect"));
 
                 s.Do("touch Genie Spring 1 0");
                 Assert.Equal("Spring_Hit", s.Get<tk2dSpriteAnimator>("Spring").CurrentClip.name);

@@ -138,9 +138,11 @@ namespace UnityEngine
 
         static void Deactivate(Component c, bool gameObjectDeactivated)
         {
-            if (!c.enabledSent) return;
-            c.enabledSent = false;
-            Send(c, "OnDisable");
+            if (c.enabledSent)
+            {
+                c.enabledSent = false;
+                Send(c, "OnDisable");
+            }
             if (gameObjectDeactivated && c is MonoBehaviour mb) StopCoroutine(mb, null, null);
         }
 
