@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     internal class SceneData
     {
-        public string name; public int buildIndex; public bool loaded = true;
+        public string name; public bool loaded = true;
     }
 
     public static class Host
@@ -22,7 +22,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<SceneData> loadedScenes = new List<SceneData>();
-        internal static readonly SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1 };
+        internal static readonly SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad" };
         internal static SceneData SceneForNewObjects;
         static readonly List<KeyValuePair<string, Action>> builders = new List<KeyValuePair<string, Action>>();
         static readonly List<Tuple<int, LoadSceneMode>> pendingLoads = new List<Tuple<int, LoadSceneMode>>();
@@ -47,9 +47,7 @@ namespace UnityEngine
         // ---------------------------------------------------------------- scenes
 
         public static void RegisterScene(string name, Action builder) { builders.Add(new KeyValuePair<string, Action>(name, builder)); }
-        public static int SceneCountInBuild { get { return builders.Count; } }
         internal static int BuildIndexOf(string name) { return builders.FindIndex(b => string.Equals(b.Key, name, StringComparison.OrdinalIgnoreCase)); }
-        internal static string SceneNameAt(int index) { return builders[index].Key; }
         internal static void RequestLoad(int index, LoadSceneMode mode)
         {
             if (index < 0 || index >= builders.Count) { Debug.LogError("Scene with build index " + index + " couldn't be loaded."); return; }
@@ -68,7 +66,7 @@ namespace UnityEngine
                     foreach (var s in loadedScenes) s.loaded = false;
                     loadedScenes.Clear();
                 }
-                var scene = new SceneData { name = builders[load.Item1].Key, buildIndex = load.Item1 };
+                var scene = new SceneData { name = builders[load.Item1].Key };
                 loadedScenes.Add(scene);
                 Print("scene loaded: " + scene.name);
                 Build(scene, builders[load.Item1].Value);

@@ -11,9 +11,7 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name { get { return data?.name; } }
-        public int buildIndex { get { return data?.buildIndex ?? -1; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-        public bool IsValid() { return data != null; }
         public GameObject[] GetRootGameObjects()
         {
             var d = data;
@@ -29,7 +27,6 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount { get { return Host.loadedScenes.Count; } }
         public static Scene GetSceneAt(int index) { return new Scene(Host.loadedScenes[index]); }
-        public static Scene GetActiveScene() { return new Scene(Host.loadedScenes.FirstOrDefault()); }
         public static Scene GetSceneByName(string name)
         {
             return new Scene(Host.loadedScenes.FirstOrDefault(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)));
