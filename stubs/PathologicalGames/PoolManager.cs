@@ -28,8 +28,6 @@ namespace PathologicalGames
         readonly List<Transform> spawned = new List<Transform>();
         readonly List<Transform> despawned = new List<Transform>();
 
-        public IList<Transform> Spawned { get { return spawned; } }
-
         void Awake() { PoolManager.Pools.Add(this); }
         void OnDestroy() { PoolManager.Pools.Remove(this); }
 

@@ -126,7 +126,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { Host.StopCoroutine(this, routine, null); }
         public void StopCoroutine(Coroutine routine) { Host.StopCoroutine(this, null, routine); }
-        public void StopAllCoroutines() { Host.StopCoroutine(this, null, null); }
     }
 
     public class ScriptableObject : Object
@@ -151,7 +150,6 @@ namespace UnityEngine
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int i) { return children[i]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
@@ -179,7 +177,6 @@ namespace UnityEngine
         }
         public Vector3 lossyScale { get { var s = parentTransform == null ? Vector3.one : parentTransform.lossyScale; return Vector3.Scale(s, localScale); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
         public Vector3 InverseTransformPoint(Vector3 p)

@@ -20,7 +20,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None = 0, Space = 32, Escape = 27 }
+    public enum KeyCode { None = 0, Space = 32 }
 
     public static class Input
     {
@@ -52,7 +52,7 @@ namespace UnityEngine
         public static int height { get { return 1136; } }
     }
 
-    public enum RuntimePlatform { LinuxPlayer = 13, Android = 11, IPhonePlayer = 8 }
+    public enum RuntimePlatform { LinuxPlayer = 13, Android = 11 }
 
     public static class Application
     {
@@ -240,7 +240,7 @@ namespace UnityEngine
         public Vector2 offset;
     }
 
-    public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
+    public class BoxCollider2D : Collider2D { public Vector2 size = new Vector2(1, 1); }
 
     public class EdgeCollider2D : Collider2D { public Vector2[] points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) }; }
 
@@ -255,8 +255,6 @@ namespace UnityEngine
         }
         public GameObject gameObject { get; private set; }
         public Transform transform { get { return gameObject.transform; } }
-        public Collider2D collider { get { return gameObject.GetComponent<Collider2D>(); } }
-        public Rigidbody2D rigidbody { get { return gameObject.GetComponent<Rigidbody2D>(); } }
         public ContactPoint2D[] contacts { get; private set; }
     }
 }

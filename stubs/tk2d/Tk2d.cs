@@ -35,7 +35,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public tk2dSpriteAnimationClip GetClipByName(string clipName) { return Library.FirstOrDefault(c => c != null && c.name == clipName); }
     public tk2dSpriteAnimationClip GetClipById(int clipId) { return Library.FirstOrDefault(c => c != null && c.id == clipId); }
     public bool IsPlaying(tk2dSpriteAnimationClip clip) { return Playing && currentClip == clip; }
-    public bool IsPlaying(string clipName) { return Playing && currentClip != null && currentClip.name == clipName; }
 
     public void Play()
     {
