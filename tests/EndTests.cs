@@ -15,7 +15,6 @@ namespace Tests
         const string Screen = "Canvas/EndOfLevelScreen/";
         const string Lost = Screen + "LevelLostBackground/";
 
-        static string Scenes() { return string.Join(",", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)); }
         static bool Interactable(Session s, string path) { return s.Get<Button>(path).interactable; }
         /// <summary>Launches, bounces off a wall half way through the given time (a state change that keeps
         /// the inactivity timer from running out), then hits both key runes.</summary>
@@ -80,12 +79,12 @@ namespace Tests
                     Assert.True(Interactable(s, Screen + "Background/NextButton"));
                 }
                 s.Do("click " + Screen + "Background/ReplayButton", "wait 0.1");
-                Assert.Equal("BaseScene,Level1", Scenes());
+                Assert.Equal("BaseScene,Level1", Session.Scenes());
                 Assert.Equal(GenieState.StartingPosition, Game.GenieState(Genie.Instance));
                 Win(s).Do("wait 12", "click " + Screen + "Background/NextButton", "wait 0.1");
-                Assert.Equal("BaseScene,Level2", Scenes());
+                Assert.Equal("BaseScene,Level2", Session.Scenes());
                 Win(s).Do("wait 12", "click " + Screen + "Background/MenuButton", "wait 0.1");
-                Assert.Equal("TitleScreen", Scenes());
+                Assert.Equal("TitleScreen", Session.Scenes());
             }
         }
 
@@ -99,7 +98,7 @@ namespace Tests
                 Settings.SetLevelLock("Level4", false);
                 s.Restart();
                 s.Do("click Canvas/StartButton", "wait 0.3", "drag Canvas/ScrollView -100", "wait 1", "click Canvas/ScrollView/Content/Section1/Level4", "wait 0.3");
-                Assert.Equal("BaseScene,Level4", Scenes());
+                Assert.Equal("BaseScene,Level4", Session.Scenes());
                 Win(s).Do("wait 12");
                 Assert.True(Interactable(s, Screen + "Background/ReplayButton"));
                 Assert.False(Interactable(s, Screen + "Background/NextButton"));
@@ -136,7 +135,7 @@ namespace Tests
                 Assert.False(Interactable(s, Lost + "WatchAdButton"));
                 Assert.True(Interactable(s, Lost + "RestartLevelButton"));
                 s.Do("click " + Lost + "RestartLevelButton", "wait 0.1");
-                Assert.Equal("BaseScene,Level1", Scenes());
+                Assert.Equal("BaseScene,Level1", Session.Scenes());
                 Assert.Equal(5, JumpsCounter.Instance.JumpsCount);
 
                 Advertisement.SimulatedReady = true;
@@ -146,7 +145,7 @@ namespace Tests
                 Assert.False(Interactable(s, Lost + "WatchAdButton"));
                 Assert.True(Interactable(s, Lost + "RestartLevelButton") && Interactable(s, Lost + "ReturnToMainMenuButton"));
                 s.Do("click " + Lost + "ReturnToMainMenuButton", "wait 0.1");
-                Assert.Equal("TitleScreen", Scenes());
+                Assert.Equal("TitleScreen", Session.Scenes());
             }
         }
 
@@ -171,7 +170,7 @@ namespace Tests
 
                 s.Do("click Canvas/PauseButton", "wait 0.2", "click Canvas/PauseGameMenu/RestartLevelButton", "wait 0.1");
                 Assert.Equal(1, Time.timeScale);
-                Assert.Equal("BaseScene,Level1", Scenes());
+                Assert.Equal("BaseScene,Level1", Session.Scenes());
                 Assert.Equal(GenieState.StartingPosition, Game.GenieState(Genie.Instance));
                 Assert.Equal(5, JumpsCounter.Instance.JumpsCount);
 
@@ -182,7 +181,7 @@ namespace Tests
                 s.Do("click " + Screen + "Background/ReplayButton", "wait 0.1");
                 Assert.True(Interactable(s, "Canvas/PauseButton"));
                 s.Do("click Canvas/PauseButton", "wait 0.2", "click Canvas/PauseGameMenu/ReturnToMainMenuButton", "wait 0.1");
-                Assert.Equal("TitleScreen", Scenes());
+                Assert.Equal("TitleScreen", Session.Scenes());
                 Assert.Equal(1, Time.timeScale);
             }
         }
@@ -193,9 +192,9 @@ namespace Tests
             using (var s = new Session())
             {
                 s.Play().Do("wait 50", "tap", "wait 50");
-                Assert.Equal("BaseScene,Level1", Scenes());
+                Assert.Equal("BaseScene,Level1", Session.Scenes());
                 s.Do("wait 10.1");
-                Assert.Equal("TitleScreen", Scenes());
+                Assert.Equal("TitleScreen", Session.Scenes());
             }
         }
     }

@@ -16,7 +16,6 @@ namespace Tests
     /// <summary>Jobs 1-10: menus, level selection and saved progress.</summary>
     public class MenuTests
     {
-        static string Scenes() { return string.Join(",", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)); }
 
         [Fact]
         public void StartButtonPlaysClickThenOpensLevelSelection()
@@ -27,9 +26,9 @@ namespace Tests
                 Assert.False(s.Get<Button>("Canvas/StartButton").interactable);
                 Assert.Contains("does not reach", s.Do("click Canvas/StartButton"));
                 s.Do("wait 0.1");
-                Assert.Equal("TitleScreen", Scenes());
+                Assert.Equal("TitleScreen", Session.Scenes());
                 s.Do("wait 0.2");
-                Assert.Equal("LevelSelectionMenu", Scenes());
+                Assert.Equal("LevelSelectionMenu", Session.Scenes());
             }
         }
 
@@ -149,9 +148,9 @@ namespace Tests
                 Assert.Equal(Color.gray.r, s.Get<Text>(level2 + "/LevelName").color.r);
 
                 Assert.DoesNotContain("sound: Click", s.Do("click " + level2, "wait 0.5"));
-                Assert.Equal("LevelSelectionMenu", Scenes());
+                Assert.Equal("LevelSelectionMenu", Session.Scenes());
                 Assert.Contains("sound: Click", s.Do("click " + level1, "wait 0.3"));
-                Assert.Equal("BaseScene,Level1", Scenes());
+                Assert.Equal("BaseScene,Level1", Session.Scenes());
             }
         }
 

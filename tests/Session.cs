@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -36,6 +37,12 @@ namespace Tests
         public string Printed { get { return output.ToString(); } }
         public GameObject Find(string path) { return Game.Find(path); }
         public T Get<T>(string path) where T : Component { return Find(path).GetComponent<T>(); }
+
+        /// <summary>The loaded scenes in load order, comma separated.</summary>
+        public static string Scenes()
+        {
+            return string.Join(",", Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount).Select(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name));
+        }
 
         public const string Level1Button = "Canvas/ScrollView/Content/Section0/Level1";
 

@@ -69,22 +69,27 @@ namespace UnityEngine
                 var scene = new SceneData { name = builders[load.Item1].Key };
                 loadedScenes.Add(scene);
                 Print("scene loaded: " + scene.name);
-                Build(scene, builders[load.Item1].Value);
+                CreateWithDeferredAwake(scene, builders[load.Item1].Value);
                 SceneManager.RaiseSceneLoaded(new Scene(scene), load.Item2);
             }
         }
 
-        static void Build(SceneData scene, Action builder)
+        /// <summary>Runs a scene builder or a copy: the objects it creates belong to the scene, and their
+        /// Awake waits until all of them exist (or, inside another such run, until that one ends).</summary>
+        static void CreateWithDeferredAwake(SceneData scene, Action create)
         {
             var previous = SceneForNewObjects;
             var outer = deferred;
             SceneForNewObjects = scene;
             deferred = new List<Component>();
-            try { builder(); }
-            finally { SceneForNewObjects = previous; }
-            var list = deferred;
-            deferred = outer;
-            foreach (var c in list) if (!c.destroyed) Activate(c);
+            try { create(); }
+            finally
+            {
+                SceneForNewObjects = previous;
+                var list = deferred;
+                deferred = outer;
+                foreach (var c in list) if (!c.destroyed) { if (deferred != null) deferred.Add(c); else Activate(c); }
+            }
         }
 
         internal static void UnloadScene(SceneData scene)
@@ -180,8 +185,6 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        static readonly Type[] noFill = { typeof(Object) };
-
         /// <summary>As the engine's serializer does: null serialized arrays, strings, lists and
         /// [Serializable] classes get an empty value before Awake.</summary>
         public static void FillSerializedFields(object target)
@@ -216,12 +219,8 @@ namespace UnityEngine
         {
             var sourceGo = original as GameObject ?? ((Component)(object)original).gameObject;
             var map = new Dictionary<Object, Object>();
-            var outer = deferred;
-            deferred = new List<Component>();
-            var previous = SceneForNewObjects;
-            SceneForNewObjects = parent != null ? parent.gameObject.sceneData : loadedScenes.FirstOrDefault();
-            GameObject copy;
-            try
+            GameObject copy = null;
+            CreateWithDeferredAwake(parent != null ? parent.gameObject.sceneData : loadedScenes.FirstOrDefault(), () =>
             {
                 copy = CopyTree(sourceGo, parent, map);
                 foreach (var pair in map)
@@ -236,11 +235,7 @@ namespace UnityEngine
                             f.SetValue(pair.Value, v);
                         }
                 }
-            }
-            finally { SceneForNewObjects = previous; }
-            var list = deferred;
-            deferred = outer;
-            foreach (var c in list) if (!c.destroyed) { if (deferred != null) deferred.Add(c); else Activate(c); }
+            });
             return original is GameObject ? (T)(object)copy : (T)(object)copy.GetComponent(original.GetType());
         }
 
@@ -271,13 +266,12 @@ namespace UnityEngine
 
         /// <summary>Calls the named message on the object, with the argument when it takes one.
         /// An exception is logged, as the engine does, and the game goes on.</summary>
-        public static bool Send(object target, string message, object arg = null)
+        public static void Send(object target, string message, object arg = null)
         {
             var m = FindMethod(target.GetType(), message);
-            if (m == null) return false;
+            if (m == null) return;
             try { m.Invoke(target, m.GetParameters().Length == 1 ? new[] { arg } : null); }
             catch (TargetInvocationException e) { LogException(e.InnerException); }
-            return true;
         }
 
         public static void LogException(Exception e)
@@ -342,7 +336,7 @@ namespace UnityEngine
         /// <summary>OnApplicationQuit to every object, then every object destroyed and the saved prefs written.</summary>
         public static void Quit()
         {
-            foreach (var go in objects.ToList()) foreach (var c in go.components.ToList()) if (c is MonoBehaviour && !c.destroyed && IsActive(c)) Send(c, "OnApplicationQuit");
+            Broadcast("OnApplicationQuit");
             foreach (var go in objects.ToList()) if (go.transform.parent == null) Destroy(go);
             PlayerPrefs.Save();
         }
