@@ -186,6 +186,9 @@ namespace Tests
             Assert.True(Tweener.BackEaseOut(2, 6, 0.5f) > 6);
             Assert.Equal(new Vector3(6, 2, 0), Tweener.CubicEaseOut(new Vector3(2, 6, 0), new Vector3(6, 2, 0), 1));
             Assert.Equal(0.75f, Tweener.QuadraticEaseIn(Color.white, new Color(1, 0, 0), 0.5f).g, 4);
+            Assert.Equal(0.875f, Tweener.CubicEaseIn(Color.white, new Color(1, 1, 1, 0), 0.5f).a, 4);
+            Assert.Equal(0.75f, Tweener.QuadraticEaseIn(Color.white, new Color(1, 1, 1, 0), 0.5f).a, 4);
+            Assert.Equal(0.5f, Tweener.ExponentialEaseIn(new Color(1, 1, 1, 0.5f), new Color(1, 1, 1, 0.5f), 0.5f).a, 4);
         }
 
         [Fact]
@@ -221,6 +224,15 @@ namespace Tests
                 Input.SetMouse(false, false, true);
                 s.Game.Wait(1 / 60f);
                 Assert.Equal(new[] { "tap", "press start", "press end", "swipe (35.28, 0.00)" }, log);
+
+                // A swipe that rests for a frame before the release is no tap.
+                Input.SetMouse(true, true, false);
+                s.Game.Wait(1 / 60f);
+                Input.SetMousePosition(new Vector3(100, 100, 0));
+                s.Game.Wait(2 / 60f);
+                Input.SetMouse(false, false, true);
+                s.Game.Wait(1 / 60f);
+                Assert.Equal(new[] { "tap", "press start", "press end", "swipe (35.28, 0.00)", "swipe (-35.28, 0.00)" }, log);
                 Input.SetMouse(false, false, false);
             }
         }

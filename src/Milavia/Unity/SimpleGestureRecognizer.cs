@@ -92,6 +92,7 @@ namespace Milavia.Unity
 
         private Vector2 lastpMousePosition = Vector2.zero;
         private float timeSinceHoldStarted = 0;
+        private bool wasSwipedOrHeld;
         private List<RaycastResult> raycastResults;
         
         private void Awake()
@@ -126,6 +127,14 @@ namespace Milavia.Unity
                                {
                                    timeSinceHoldStarted = 0;
                                }
+                               if (from == TouchState.WaitingForInput)
+                               {
+                                   wasSwipedOrHeld = false;
+                               }
+                               if (to == TouchState.Swiping || to == TouchState.Holding)
+                               {
+                                   wasSwipedOrHeld = true;
+                               }
                                if (to == TouchState.Holding)
                                {
                                    RaiseLongPressStartEvent();
@@ -134,7 +143,7 @@ namespace Milavia.Unity
                                {
                                    RaiseLongPressEndEvent();
                                }
-                               if (from == TouchState.WaitingForDelayTimer && to == TouchState.WaitingForInput)
+                               if (from == TouchState.WaitingForDelayTimer && to == TouchState.WaitingForInput && !wasSwipedOrHeld)
                                {
                                    RaiseTapEvent();
                                }

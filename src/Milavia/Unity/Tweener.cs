@@ -26,7 +26,8 @@ namespace Milavia.Unity
             var r = CubicEaseIn(start.r, end.r, t);
             var g = CubicEaseIn(start.g, end.g, t);
             var b = CubicEaseIn(start.b, end.b, t);
-            return new Color(r, g, b);
+            var a = CubicEaseIn(start.a, end.a, t);
+            return new Color(r, g, b, a);
         }
         
         public static float CubicEaseOut(float start, float end, float t)
@@ -96,7 +97,8 @@ namespace Milavia.Unity
             var r = QuadraticEaseIn(start.r, end.r, t);
             var g = QuadraticEaseIn(start.g, end.g, t);
             var b = QuadraticEaseIn(start.b, end.b, t);
-            return new Color(r, g, b);
+            var a = QuadraticEaseIn(start.a, end.a, t);
+            return new Color(r, g, b, a);
         }
 
         public static float QuadraticEaseOut(float start, float end, float t)
@@ -145,7 +147,8 @@ namespace Milavia.Unity
             var r = ExponentialEaseIn(start.r, end.r, t);
             var g = ExponentialEaseIn(start.g, end.g, t);
             var b = ExponentialEaseIn(start.b, end.b, t);
-            return new Color(r, g, b);
+            var a = ExponentialEaseIn(start.a, end.a, t);
+            return new Color(r, g, b, a);
         }
         
         public static float ElasticEaseOut(float start, float end, float t, float amplitudeMutliplier = 1)
