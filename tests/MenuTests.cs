@@ -200,6 +200,11 @@ namespace Tests
                 s.Do("wait 0.1");
                 Assert.Equal(1, s.Get<ScrollRect>("Canvas/ScrollView").horizontalNormalizedPosition);
                 Assert.True(s.Get<Toggle>("Canvas/Indicators/Section1").isOn);
+
+                s.Get<SnapScrollRect>("Canvas/ScrollView").NumberOfScreens = 1;
+                s.Do("drag Canvas/ScrollView 100", "wait 1");
+                Assert.Equal(0, s.Get<ScrollRect>("Canvas/ScrollView").horizontalNormalizedPosition);
+                Assert.True(s.Get<Toggle>("Canvas/Indicators/Section0").isOn);
             }
         }
 

@@ -88,6 +88,12 @@ namespace Tests
                 s.Do("wait 1");
                 Assert.Equal(GenieState.StartingPosition, State);
                 Assert.Equal(new Vector3(0, -2, 0), s.Find("Genie").transform.position);
+
+                s.Play();
+                Genie.Instance.returnToJarOnCollisionWithBottle = true;
+                s.Launch().Do("wait 0.1", "touch Genie Bottle/LeftWall 1 0", "wait 0.1");
+                Assert.Equal(GenieState.InJar, State);
+                Assert.Equal(s.Find("Jar").transform.position, s.Find("Genie").transform.position);
             }
         }
 

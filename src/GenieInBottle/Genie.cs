@@ -55,6 +55,7 @@ namespace GenieInBottle
 
         private ParticleSystem particleSystem;
         private GameObject jar;
+        private GameObject launchJar;
 
         private float gravityScale;
         private float linearDrag;
@@ -267,6 +268,7 @@ namespace GenieInBottle
             rigidbody.gravityScale = 0.0f;
             spriteAnimator.Play(shootingAnimation);
             particleSystem.Play();
+            launchJar = jar;
             jar = null;
         }
 
@@ -512,7 +514,8 @@ namespace GenieInBottle
                 if (returnToJarOnCollisionWithBottle && collision.gameObject.layer == 12) // 12 = BottleInner
                 { 
                     stateMachineTrigger = GenieEvent.EnteredJar;
-                    transform.position = collision.transform.position;
+                    jar = launchJar;
+                    transform.position = jar.transform.position;
                 }
                 else if (stateMachineTrigger != GenieEvent.CollectedAllRunes)
                 {

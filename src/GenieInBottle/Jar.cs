@@ -73,6 +73,12 @@ namespace GenieInBottle
 				}
 			};
 		}
+
+		void OnDestroy ()
+		{
+			TinyPubSub.Instance.Unsubscribe (this);
+		}
+
 		void OnEnable ()
 		{
 			if (rotationPattern != JarMovementPattern.None)

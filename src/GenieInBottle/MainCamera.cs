@@ -91,6 +91,7 @@ namespace GenieInBottle
 
 		private void OnDestroy()
 		{
+			TinyPubSub.Instance.Unsubscribe(this);
 			if (Instance == this)
 			{
 				Instance = null;

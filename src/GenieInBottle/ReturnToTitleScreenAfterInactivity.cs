@@ -15,6 +15,11 @@ namespace GenieInBottle
 			TinyPubSub.Instance.Subscribe<GenieStateChangedMessage> (this.OnGenieStateChanged);
 		}
 
+		void OnDestroy ()
+		{
+			TinyPubSub.Instance.Unsubscribe (this);
+		}
+
 		void OnEnable ()
 		{
 			this.time = 0f;

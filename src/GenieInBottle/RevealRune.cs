@@ -45,6 +45,11 @@ namespace GenieInBottle
 			TinyPubSub.Instance.Subscribe<GenieStateChangedMessage> (this.OnGenieStateChanged);
 		}
 
+		void OnDestroy ()
+		{
+			TinyPubSub.Instance.Unsubscribe (this);
+		}
+
 		void OnCollisionEnter2D (Collision2D collision)
 		{
 			Genie.Instance.PlayAudio (genieHitTriggerSound);

@@ -170,7 +170,7 @@ namespace GenieInBottle
                 }
                 else if (Monster != null)
                 {
-                    monsterComponent.RuneWasDetached(this);
+                    if (monsterComponent != null) monsterComponent.RuneWasDetached(this);
                     hideMonsterLinkCoRoutine.Start(HideMonsterLink());
                 }
                 else

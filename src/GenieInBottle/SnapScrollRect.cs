@@ -148,11 +148,11 @@ namespace GenieInBottle
 
             if (direction > 0)
             {
-                normalizedPositionToSnapTo = Mathf.Ceil(scrollViewNormalizedPosition * (NumberOfScreens - 1)) / (NumberOfScreens - 1);
+                normalizedPositionToSnapTo = Mathf.Ceil(scrollViewNormalizedPosition * (NumberOfScreens - 1)) / Mathf.Max(NumberOfScreens - 1, 1);
             }
             else
             {
-                normalizedPositionToSnapTo = Mathf.Floor(scrollViewNormalizedPosition * (NumberOfScreens - 1)) / (NumberOfScreens - 1);
+                normalizedPositionToSnapTo = Mathf.Floor(scrollViewNormalizedPosition * (NumberOfScreens - 1)) / Mathf.Max(NumberOfScreens - 1, 1);
             }
             snapCouroutine = StartCoroutine(Snap(normalizedPositionToSnapTo));
         }
@@ -179,7 +179,7 @@ namespace GenieInBottle
                 snapCouroutine = null;
             }
 
-            var position = (float)screenNumber / (NumberOfScreens - 1);
+            var position = (float)screenNumber / Mathf.Max(NumberOfScreens - 1, 1);
             snapCouroutine = StartCoroutine(Snap(position));
         }
 
@@ -196,7 +196,7 @@ namespace GenieInBottle
                 snapCouroutine = null;
             }
 
-            var position = (float)screenNumber / (NumberOfScreens - 1);
+            var position = (float)screenNumber / Mathf.Max(NumberOfScreens - 1, 1);
             switch (SnappingDirection)
             {
                 case SnappingDirection.Horizontal:

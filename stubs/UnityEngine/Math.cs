@@ -198,6 +198,7 @@ namespace UnityEngine
         public const float Epsilon = 1.401298E-45f;
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
+        public static int Max(int a, int b) { return Math.Max(a, b); }
         public static float Sign(float f) { return f >= 0 ? 1 : -1; }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
