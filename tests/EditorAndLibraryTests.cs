@@ -217,21 +217,20 @@ namespace Tests
                 s.Game.Wait(1 / 60f);
                 Assert.Equal(new[] { "tap", "press start", "press end" }, log);
 
-                Input.SetMouse(true, true, false);
-                s.Game.Wait(1 / 60f);
-                Input.SetMousePosition(new Vector3(200, 100, 0));
-                s.Game.Wait(1 / 60f);
-                Input.SetMouse(false, false, true);
-                s.Game.Wait(1 / 60f);
+                // Down, a move to x in one frame, held for the given frames, then released.
+                void Swipe(float x, int heldFrames)
+                {
+                    Input.SetMouse(true, true, false);
+                    s.Game.Wait(1 / 60f);
+                    Input.SetMousePosition(new Vector3(x, 100, 0));
+                    s.Game.Wait(heldFrames / 60f);
+                    Input.SetMouse(false, false, true);
+                    s.Game.Wait(1 / 60f);
+                }
+                Swipe(200, 1);
                 Assert.Equal(new[] { "tap", "press start", "press end", "swipe (35.28, 0.00)" }, log);
-
                 // A swipe that rests for a frame before the release is no tap.
-                Input.SetMouse(true, true, false);
-                s.Game.Wait(1 / 60f);
-                Input.SetMousePosition(new Vector3(100, 100, 0));
-                s.Game.Wait(2 / 60f);
-                Input.SetMouse(false, false, true);
-                s.Game.Wait(1 / 60f);
+                Swipe(100, 2);
                 Assert.Equal(new[] { "tap", "press start", "press end", "swipe (35.28, 0.00)", "swipe (-35.28, 0.00)" }, log);
                 Input.SetMouse(false, false, false);
             }
