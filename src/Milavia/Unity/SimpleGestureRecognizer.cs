@@ -103,7 +103,7 @@ namespace Milavia.Unity
             }
             else
             {
-                screenToPhysicalDimensionsMultiplier = 0.35277778f;
+                screenToPhysicalDimensionsMultiplier = 25.4f / DefaultDpi;
             }
 
             //On mobile we want to simulate top-most touch as mouse on Desktop.
