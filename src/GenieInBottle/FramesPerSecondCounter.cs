@@ -33,7 +33,7 @@ namespace GenieInBottle
             if (this.elapsedTime <= 0.0f)
             {
                 var elapsedTimePassed = FramesPerSecondCounter.SamplingInterval - this.elapsedTime;
-                float fps = (float)this.frameCount / elapsedTimePassed;
+                float fps = this.frameCount / elapsedTimePassed;
 
                 this.elapsedTime = FramesPerSecondCounter.SamplingInterval + this.elapsedTime;
                 this.frameCount = 0;

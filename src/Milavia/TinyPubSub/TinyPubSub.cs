@@ -28,7 +28,7 @@ namespace Milavia.TinyPubSub
 		private void Awake()
 		{
 			var createdInstance = instance as TinyPubSub;
-			if( createdInstance != null && (instance as NoOpHub) != noOpHub )
+			if( createdInstance != null && instance != noOpHub )
 			{
 				// The duplicate keeps its own hub, but nothing reaches it through Instance.
 				var message = string.Format( "An instance of {0} already exists in object {1}", GetType().Name, createdInstance.gameObject );
