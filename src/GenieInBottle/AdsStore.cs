@@ -50,8 +50,7 @@ namespace GenieInBottle
                                 throw new ArgumentException(string.Format("No gameObject at path \"{0}.\"", path));
                         }
 
-                        T component = t.GetComponent<T>();
-                        return component;
+                        return t.GetComponent<T>();
                 }
                 #endregion // Private methods
         }

@@ -272,8 +272,7 @@ namespace GenieInBottle
                 throw new ArgumentException(string.Format("No gameObject at path \"{0}.\"", path));
             }
 
-            var component = childTransform.GetComponent<T>();
-            return component;
+            return childTransform.GetComponent<T>();
         }
 
         private void OnMenuButtonClicked()

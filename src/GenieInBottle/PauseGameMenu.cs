@@ -87,8 +87,7 @@ namespace GenieInBottle
 			if (t == null) {
 				throw new System.ArgumentException (string.Format ("No gameObject at path \"{0}.\"", path));
 			}
-			var c = t.GetComponent<T> ();
-			return c;
+			return t.GetComponent<T> ();
 		}
 
 	}

@@ -89,14 +89,13 @@ namespace GenieInBottle
 
         private T GetComponentAtPath<T>(string path) where T : Component
         {
-            var gameObject = transform.Find(path);
-            if (gameObject == null)
+            var childTransform = transform.Find(path);
+            if (childTransform == null)
             {
                 throw new System.ArgumentException(string.Format("No gameObject at path \"{0}.\"", path));
             }
 
-            var result = gameObject.GetComponent<T>();
-            return result;
+            return childTransform.GetComponent<T>();
         }
     }
 }
