@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 25-30: editor gizmos and the libraries, as the game's scripts call them.</summary>
+    /// <summary>Editor gizmos and the libraries, as the game's scripts call them.</summary>
     public class EditorAndLibraryTests
     {
         static string[] Lines(string printed, string start) { return printed.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith(start)).ToArray(); }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 21-24: the end of a level, pause and inactivity.</summary>
+    /// <summary>The end of a level, pause and inactivity.</summary>
     public class EndTests
     {
         const string Screen = "Canvas/EndOfLevelScreen/";

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1-10: menus, level selection and saved progress.</summary>
+    /// <summary>Menus, level selection and saved progress.</summary>
     public class MenuTests
     {
 

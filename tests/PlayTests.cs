@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 11-20: playing a level.</summary>
+    /// <summary>Playing a level.</summary>
     public class PlayTests
     {
         static GenieState State { get { return Game.GenieState(Genie.Instance); } }
