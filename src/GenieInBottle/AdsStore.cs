@@ -18,7 +18,7 @@ namespace GenieInBottle
                         Button doneButton = GetComponentAtPath<Button>("AdsStoreBackground/DoneButton");
                         doneButton.onClick.AddListener(OnDoneButtonClicked);
                         Button restorePurchasesButton = GetComponentAtPath<Button>("AdsStoreBackground/RestorePurchasesButton");
-                        restorePurchasesButton.onClick.AddListener(OnRestorePurhcasesButtonClicked);
+                        restorePurchasesButton.onClick.AddListener(OnRestorePurchasesButtonClicked);
                         // Leaves the panel hidden after wiring, so it is closed until something
                         // activates it again.
                         gameObject.SetActive(false);
@@ -28,7 +28,7 @@ namespace GenieInBottle
                         gameObject.SetActive(false);
                 }
 
-				void OnRestorePurhcasesButtonClicked()
+				void OnRestorePurchasesButtonClicked()
                 {
                         Debug.Log("Restoring purchases ...");
                         IAPManager.RestorePurchases();

@@ -128,7 +128,7 @@ namespace GenieInBottle
             menuButton.onClick.AddListener(OnMenuButtonClicked);
             replayButton.onClick.AddListener(OnReplayButtonClicked);
             nextButton.onClick.AddListener(OnNextButtonClicked);
-            levelLostWatchAdButton.onClick.AddListener(OnWatchAddButtonClicked);
+            levelLostWatchAdButton.onClick.AddListener(OnWatchAdButtonClicked);
             // The lost panel's replay and menu buttons reuse the win panel's handlers.
             levelLostReplayButton.onClick.AddListener(OnReplayButtonClicked);
             levelLostBackToMainMenuButton.onClick.AddListener(OnMenuButtonClicked);
@@ -306,7 +306,7 @@ namespace GenieInBottle
             }
         }
 
-        private void OnWatchAddButtonClicked()
+        private void OnWatchAdButtonClicked()
         {
             // Readiness is checked again at click time, since it can change after Show enabled the
             // button. All lost buttons stay off until the ad result arrives.

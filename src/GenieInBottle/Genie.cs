@@ -12,7 +12,7 @@ namespace GenieInBottle
     public class Genie : MonoBehaviour
     {
         private const int SpinningAnimationClipId = 8;
-        private const int ShootingAnimationClipdId = 2;
+        private const int ShootingAnimationClipId = 2;
         private const int BouncingAnimationClipId = 3;
 
         [Tooltip("Return to Jar when the Genie hits walls of the bottle or any object in the \"Boundaries\" layer.")]
@@ -80,7 +80,7 @@ namespace GenieInBottle
         private bool isCollidingWithRune;
 
         private bool wasForceChangeRequested = false;
-        private float forceMulitplier;
+        private float forceMultiplier;
 
         private bool wasDirectionChangeRequested = false;
         private float angle;
@@ -89,10 +89,10 @@ namespace GenieInBottle
 
         private PowerSurgeModeMessage powerSurgeModeMessage = new PowerSurgeModeMessage();
 
-        public void ChangeForceOnCollisionExit(float forceMulitplier)
+        public void ChangeForceOnCollisionExit(float forceMultiplier)
         {
             wasForceChangeRequested = true;
-            this.forceMulitplier = forceMulitplier;
+            this.forceMultiplier = forceMultiplier;
         }
 
         public void ChangeDirectionOnCollisionExit(float angle)
@@ -219,7 +219,7 @@ namespace GenieInBottle
 
             spriteAnimator = GetComponent<tk2dSpriteAnimator>();
             spinningAnimation = spriteAnimator.GetClipById(SpinningAnimationClipId);
-            shootingAnimation = spriteAnimator.GetClipById(ShootingAnimationClipdId);
+            shootingAnimation = spriteAnimator.GetClipById(ShootingAnimationClipId);
             bouncingAnimation = spriteAnimator.GetClipById(BouncingAnimationClipId);
             squashAnimation = spriteAnimator.GetClipByName("Genie_Squash");
             rollAnimation = spriteAnimator.GetClipByName("Genie_Roll");
@@ -301,7 +301,7 @@ namespace GenieInBottle
             {
                 if (wasForceChangeRequested)
                 {
-                    rigidbody.velocity *= forceMulitplier;
+                    rigidbody.velocity *= forceMultiplier;
                     wasForceChangeRequested = false;
                 }
 

@@ -137,7 +137,7 @@ namespace GenieInBottle
 			{
 				yield return new WaitForEndOfFrame();
 				t += Time.deltaTime;
-				shakePosition = Tweener.ElasticEaseOut(mid, start, t / phaseTwoDuration, amplitudeMutliplier: 0.5f);
+				shakePosition = Tweener.ElasticEaseOut(mid, start, t / phaseTwoDuration, amplitudeMultiplier: 0.5f);
 			}
 		}
 

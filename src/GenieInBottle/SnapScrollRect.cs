@@ -30,7 +30,7 @@ namespace GenieInBottle
         private SnapScrollRectScreenChangingEvent onScreenChanging;
 
         private ScrollRect scrollView;
-        private Coroutine snapCouroutine;
+        private Coroutine snapCoroutine;
 
         public int NumberOfScreens
         {
@@ -154,15 +154,15 @@ namespace GenieInBottle
             {
                 normalizedPositionToSnapTo = Mathf.Floor(scrollViewNormalizedPosition * (NumberOfScreens - 1)) / Mathf.Max(NumberOfScreens - 1, 1);
             }
-            snapCouroutine = StartCoroutine(Snap(normalizedPositionToSnapTo));
+            snapCoroutine = StartCoroutine(Snap(normalizedPositionToSnapTo));
         }
 
         public void OnBeginDrag(PointerEventData eventData)
         {
-            if (snapCouroutine != null)
+            if (snapCoroutine != null)
             {
-                StopCoroutine(snapCouroutine);
-                snapCouroutine = null;
+                StopCoroutine(snapCoroutine);
+                snapCoroutine = null;
             }
         }
 
@@ -173,14 +173,14 @@ namespace GenieInBottle
                 throw new ArgumentOutOfRangeException("screenNumber");
             }
 
-            if (snapCouroutine != null)
+            if (snapCoroutine != null)
             {
-                StopCoroutine(snapCouroutine);
-                snapCouroutine = null;
+                StopCoroutine(snapCoroutine);
+                snapCoroutine = null;
             }
 
             var position = (float)screenNumber / Mathf.Max(NumberOfScreens - 1, 1);
-            snapCouroutine = StartCoroutine(Snap(position));
+            snapCoroutine = StartCoroutine(Snap(position));
         }
 
         public void GoToScreen(int screenNumber)
@@ -190,10 +190,10 @@ namespace GenieInBottle
                 throw new ArgumentOutOfRangeException("screenNumber");
             }
 
-            if (snapCouroutine != null)
+            if (snapCoroutine != null)
             {
-                StopCoroutine(snapCouroutine);
-                snapCouroutine = null;
+                StopCoroutine(snapCoroutine);
+                snapCoroutine = null;
             }
 
             var position = (float)screenNumber / Mathf.Max(NumberOfScreens - 1, 1);

@@ -151,7 +151,7 @@ namespace Milavia.Unity
             return new Color(r, g, b, a);
         }
         
-        public static float ElasticEaseOut(float start, float end, float t, float amplitudeMutliplier = 1)
+        public static float ElasticEaseOut(float start, float end, float t, float amplitudeMultiplier = 1)
         {
             if (t < 0)
                 return start;
@@ -161,14 +161,14 @@ namespace Milavia.Unity
             var p = 0.3f;
             var s = p / 4;
             var c = end - start;
-            return c * Mathf.Pow(2, -10 * t) * amplitudeMutliplier * Mathf.Sin((t - s) * (2 * Mathf.PI) / p) + end;
+            return c * Mathf.Pow(2, -10 * t) * amplitudeMultiplier * Mathf.Sin((t - s) * (2 * Mathf.PI) / p) + end;
         }
         
-        public static Vector3 ElasticEaseOut(Vector3 start, Vector3 end, float t, float amplitudeMutliplier = 1)
+        public static Vector3 ElasticEaseOut(Vector3 start, Vector3 end, float t, float amplitudeMultiplier = 1)
         {
-            var x = ElasticEaseOut(start.x, end.x, t, amplitudeMutliplier);
-            var y = ElasticEaseOut(start.y, end.y, t, amplitudeMutliplier);
-            var z = ElasticEaseOut(start.z, end.z, t, amplitudeMutliplier);
+            var x = ElasticEaseOut(start.x, end.x, t, amplitudeMultiplier);
+            var y = ElasticEaseOut(start.y, end.y, t, amplitudeMultiplier);
+            var z = ElasticEaseOut(start.z, end.z, t, amplitudeMultiplier);
             return new Vector3(x, y, z);
         }
 
